@@ -34,8 +34,8 @@ namespace Example
         }
 
         /// <summary>
-        /// Clicks the Nth object of that name (the first when no N is given), as the event system would: only
-        /// an active, interactable Button or Toggle, or the rare square. Returns a line when the click is refused.
+        /// Clicks the Nth Button, Toggle or square of that name (the first when no N is given; active ones first),
+        /// as the event system would: only an active, interactable one. Returns a line when the click is refused.
         /// </summary>
         private static string Click(string argument)
         {
@@ -46,12 +46,13 @@ namespace Example
             {
                 name = argument.Substring(0, space);
             }
-            GameObject target = EngineLoop.Objects.Where(g => g.name == name).ElementAtOrDefault(index);
-            var control = target == null ? null : target.GetComponent<Selectable>();
-            if (target == null || (control == null && target.GetComponent<Square>() == null))
+            GameObject target = EngineLoop.Objects.Where(g => g.name == name && (g.GetComponent<Selectable>() != null || g.GetComponent<Square>() != null))
+                .OrderBy(g => !g.activeInHierarchy).ElementAtOrDefault(index);
+            if (target == null)
             {
                 return "refused: nothing to click named " + argument + "\n";
             }
+            var control = target.GetComponent<Selectable>();
             if (!target.activeInHierarchy || (control != null && !control.interactable))
             {
                 return "refused: " + argument + " is not " + (target.activeInHierarchy ? "interactable" : "active") + "\n";

@@ -33,20 +33,20 @@ namespace Example
 
             Transform world = root.transform;
             // The hopper: squares can leave only between the gears, where the pieces small enough fall through.
-            Box(Add(world, "WallLeft", -2.9f, 15), 0.2f, 30);
-            Box(Add(world, "WallRight", 2.9f, 15), 0.2f, 30);
+            Box(Add(world, "WallLeft", -2.8f, 15), 0.2f, 30);
+            Box(Add(world, "WallRight", 2.8f, 15), 0.2f, 30);
             SpeedDown speedDown = Add(world, "SlowDownZone", 0, 2.4f).AddComponent<SpeedDown>();
             speedDown.spriteMask = speedDown.gameObject.AddComponent<SpriteMask>();
-            Box(speedDown.gameObject, 5.5f, 2).isTrigger = true;
+            Box(speedDown.gameObject, 5.3f, 2).isTrigger = true;
             speedDown.slowDownValue = 0.1f;
-            speedDown.downSpeed = 0.5f;
+            speedDown.downSpeed = 10;
             speedDown.upSpeed = 0.5f;
             speedDown.interval = 0.5f;
             RecycleSquare recycle = Add(world, "RecycleZone", 0, -9).AddComponent<RecycleSquare>();
             Box(recycle.gameObject, 40, 2).isTrigger = true;
             recycle.money = 1;
-            gm.lRange = Add(world, "SpawnLeft", -2.1f, 8).transform;
-            gm.rRange = Add(world, "SpawnRight", 2.1f, 8).transform;
+            gm.lRange = Add(world, "SpawnLeft", -2, 8).transform;
+            gm.rRange = Add(world, "SpawnRight", 2, 8).transform;
 
             Transform ui = Add(world, "Canvas").transform;
             GameObject removeAds = Add(ui, "RemoveAds");
@@ -91,7 +91,7 @@ namespace Example
 
             Set(gm,
                 "m_refMoneyText", Text(ui, "Money"), "m_refMoneyShortText", Text(ui, "MoneyShort"),
-                "m_refGears", new[] { Gear(world, "GearLeft", -1.45f), Gear(world, "GearRight", 1.45f) },
+                "m_refGears", new[] { Gear(world, "GearLeft", -1.3f), Gear(world, "GearRight", 1.3f) },
                 "m_refLevelSilder", Add(ui, "LevelSlider").AddComponent<Slider>(), "m_levelText", level,
                 "m_refLevelUpButton", levelUp, "m_refGearSkinPlane", skins, "m_refGearlevelParent", skins.transform.GetChild(0),
                 "m_refBoosterButton", boosters, "m_refBoosterImage", boosterImages, "m_refBoosterRemainingTimeText", boosterTimes,
@@ -199,9 +199,9 @@ namespace Example
         {
             GameObject go = Add(parent, name, x, 0);
             go.AddComponent<SpriteRenderer>();
-            // An octagonal body of two boxes, turning with the gear.
-            Box(Add(go.transform, "Body"), 2.4f, 2.4f);
-            Box(Add(go.transform, "Body45"), 2.4f, 2.4f).transform.localRotation = Quaternion.Euler(0, 0, 45);
+            // A star-shaped body of two boxes, turning with the gear, its points at the teeth's feet.
+            Box(Add(go.transform, "Body"), 1.84f, 1.84f);
+            Box(Add(go.transform, "Body45"), 1.84f, 1.84f).transform.localRotation = Quaternion.Euler(0, 0, 45);
             Gear gear = go.AddComponent<Gear>();
             gear.toothDistance = 1.6f;
             return gear;
