@@ -7,13 +7,13 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { NonConsumable, Subscription }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { PurchasingUnavailable }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, UserCancelled, PaymentDeclined, Unknown }
+    public enum PurchaseFailureReason { PurchasingUnavailable }
 
     public interface IPurchasingModule
     {

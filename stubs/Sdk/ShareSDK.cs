@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace cn.sharesdk.unity3d
 {
-    public enum ResponseState { Begin, Success, Fail, Cancel }
+    public enum ResponseState { Success, Fail, Cancel }
 
     public enum PlatformType { Mail, Tumblr, Facebook, Twitter, Instagram, Line, KakaoStory, KakaoTalk, WhatsApp }
 

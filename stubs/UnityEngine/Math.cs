@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public static Vector2 one { get { return new Vector2(1, 1); } }
 
-        public static Vector2 operator *(Vector2 v, float f) { return new Vector2(v.x * f, v.y * f); }
-
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
@@ -65,11 +63,6 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float f) { return new Vector3(a.x * f, a.y * f, a.z * f); }
         public static Vector3 operator *(float f, Vector3 a) { return a * f; }
         public static Vector3 operator /(Vector3 a, float f) { return new Vector3(a.x / f, a.y / f, a.z / f); }
-
-        public override string ToString()
-        {
-            return string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z);
-        }
     }
 
     /// <summary>A rotation.</summary>
@@ -172,11 +165,6 @@ namespace UnityEngine
 
         public override bool Equals(object o) { return o is Color && this == (Color)o; }
         public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode(); }
-
-        public override string ToString()
-        {
-            return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
     }
 
     /// <summary>A rectangle.</summary>

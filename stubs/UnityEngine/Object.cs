@@ -303,8 +303,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } }
-
         public bool CompareTag(string tag)
         {
             return gameObject.tag == tag;
@@ -348,7 +346,6 @@ namespace UnityEngine
 
         public Vector3 localScale { get; set; } = Vector3.one;
         public Transform parent { get; private set; }
-        public int childCount { get { return m_children.Count; } }
 
         public Transform GetChild(int index)
         {

@@ -129,7 +129,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer
+        OSXPlayer, WindowsPlayer, IPhonePlayer, LinuxPlayer
     }
 
     /// <summary>A request for a file path; read at once, yielded by a coroutine to go on in a later frame.</summary>
