@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using UnityEngine;
 
 namespace Example
@@ -9,6 +10,8 @@ namespace Example
     {
         public static void Main(string[] args)
         {
+            // The screen's texts are printed as UTF-8 whatever the machine's locale, so every shipped language shows.
+            Console.OutputEncoding = new UTF8Encoding(false);
             Scene.Build(args.Length > 0 ? args[0] : Path.Combine(Environment.CurrentDirectory, "save"));
             EngineLoop.Advance(0.1f);
             Console.Write(Player.Screen());
