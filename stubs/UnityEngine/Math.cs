@@ -93,6 +93,16 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
         }
 
+        /// <summary>The rotation scaled back to unit length, as a transform keeps it.</summary>
+        internal Quaternion normalized
+        {
+            get
+            {
+                float m = (float)Math.Sqrt(x * x + y * y + z * z + w * w);
+                return new Quaternion(x / m, y / m, z / m, w / m);
+            }
+        }
+
         public static Quaternion Inverse(Quaternion q)
         {
             return new Quaternion(-q.x, -q.y, -q.z, q.w);

@@ -392,7 +392,7 @@ namespace UnityEngine
         public Quaternion localRotation
         {
             get { return m_localRotation; }
-            set { m_localRotation = value; Physics2D.Teleport(this); }
+            set { m_localRotation = value.normalized; Physics2D.Teleport(this); }
         }
 
         public Vector3 position
@@ -424,7 +424,7 @@ namespace UnityEngine
         {
             Quaternion inverse = parent == null ? Quaternion.identity : Quaternion.Inverse(parent.rotation);
             m_localPosition = parent == null ? pos : inverse * (pos - parent.position);
-            m_localRotation = inverse * rot;
+            m_localRotation = (inverse * rot).normalized;
         }
     }
 }

@@ -165,19 +165,19 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A dynamic body on its game object's collider.</summary>
+    /// <summary>A dynamic body on its game object's collider; forces on an inactive one do nothing.</summary>
     public class Rigidbody2D : Component
     {
         private Body body { get { return GetComponent<Collider2D>().m_body; } }
 
         public void AddForce(Vector2 force)
         {
-            body.ApplyForce(Physics2D.Point(force));
+            body?.ApplyForce(Physics2D.Point(force));
         }
 
         public void AddForceAtPosition(Vector2 force, Vector2 position)
         {
-            body.ApplyForce(Physics2D.Point(force), Physics2D.Point(position));
+            body?.ApplyForce(Physics2D.Point(force), Physics2D.Point(position));
         }
     }
 
