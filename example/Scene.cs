@@ -32,12 +32,19 @@ namespace Example
             GM gm = gmObject.AddComponent<GM>();
 
             Transform world = root.transform;
-            // The hopper: squares can leave only between the gears, where the pieces small enough fall through.
-            Box(Add(world, "WallLeft", -2.8f, 15), 0.2f, 30);
-            Box(Add(world, "WallRight", 2.8f, 15), 0.2f, 30);
+            // The hopper: walls, and under each gear a funnel to a slot that only the smallest pieces pass, just
+            // below the teeth's lowest point, so that the teeth sweep whatever lies on it too big to pass.
+            foreach (float side in new[] { -1f, 1f })
+            {
+                Solid(world, "Wall", 5.3f * side, 14.5f, 1, 29, 0);
+                Solid(world, "FunnelOuter", 3.654f * side, -0.854f, 4.24f, 1, 45 * side);
+                Solid(world, "FunnelInner", 0.346f * side, -1.654f, 1.98f, 1, -45 * side);
+                Solid(world, "SlotOuter", 2.3f * side, -3, 1, 2, 0);
+                Solid(world, "SlotInner", 0.9f * side, -3, 1, 2, 0);
+            }
             SpeedDown speedDown = Add(world, "SlowDownZone", 0, 2.4f).AddComponent<SpeedDown>();
             speedDown.spriteMask = speedDown.gameObject.AddComponent<SpriteMask>();
-            Box(speedDown.gameObject, 5.3f, 2).isTrigger = true;
+            Box(speedDown.gameObject, 6, 2).isTrigger = true;
             speedDown.slowDownValue = 0.1f;
             speedDown.downSpeed = 10;
             speedDown.upSpeed = 0.5f;
@@ -91,7 +98,7 @@ namespace Example
 
             Set(gm,
                 "m_refMoneyText", Text(ui, "Money"), "m_refMoneyShortText", Text(ui, "MoneyShort"),
-                "m_refGears", new[] { Gear(world, "GearLeft", -1.3f), Gear(world, "GearRight", 1.3f) },
+                "m_refGears", new[] { Gear(world, "GearLeft", -1.6f), Gear(world, "GearRight", 1.6f) },
                 "m_refLevelSilder", Add(ui, "LevelSlider").AddComponent<Slider>(), "m_levelText", level,
                 "m_refLevelUpButton", levelUp, "m_refGearSkinPlane", skins, "m_refGearlevelParent", skins.transform.GetChild(0),
                 "m_refBoosterButton", boosters, "m_refBoosterImage", boosterImages, "m_refBoosterRemainingTimeText", boosterTimes,
@@ -199,9 +206,6 @@ namespace Example
         {
             GameObject go = Add(parent, name, x, 0);
             go.AddComponent<SpriteRenderer>();
-            // A star-shaped body of two boxes, turning with the gear, its points at the teeth's feet.
-            Box(Add(go.transform, "Body"), 1.84f, 1.84f);
-            Box(Add(go.transform, "Body45"), 1.84f, 1.84f).transform.localRotation = Quaternion.Euler(0, 0, 45);
             Gear gear = go.AddComponent<Gear>();
             gear.toothDistance = 1.6f;
             return gear;
@@ -258,6 +262,14 @@ namespace Example
             BoxCollider2D box = go.AddComponent<BoxCollider2D>();
             box.size = new Vector2(width, height);
             return box;
+        }
+
+        /// <summary>A fixed box of the hopper, turned by angle degrees.</summary>
+        private static void Solid(Transform parent, string name, float x, float y, float width, float height, float angle)
+        {
+            GameObject go = Add(parent, name, x, y);
+            go.transform.localRotation = Quaternion.Euler(0, 0, angle);
+            Box(go, width, height);
         }
 
         /// <summary>A new game object under parent, placed before it gets any component.</summary>
