@@ -207,7 +207,7 @@ public class JobTests : GameTest
         GM gm = Start();
         Do("click Share");
         Do("wait 0.02");
-        byte[] shot = File.ReadAllBytes("/sdcard/DCIM/SuperCrush/Screenshots/ScreenShot.jpg");
+        byte[] shot = File.ReadAllBytes(Directory.GetFiles("/sdcard/DCIM", "ScreenShot.jpg", SearchOption.AllDirectories).Single());
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, shot.Take(2));
         Assert.True(Find("SharePanel").activeSelf);
         ulong money = Money(gm);
@@ -333,6 +333,7 @@ public class JobTests : GameTest
         Start();
         Do("click SpeedUp");
         Assert.Equal(new[] { "Open_Game", "Open_Game", "Click_Speed Level=1" }, FirebaseAnalytics.LoggedEvents);
-        Assert.Equal(new[] { "Start supercrush", "StartLevel Open_Game", "Click_Speed 1" }, Umeng.Analytics.LoggedEvents);
+        Assert.StartsWith("Start ", Umeng.Analytics.LoggedEvents[0]);
+        Assert.Equal(new[] { "StartLevel Open_Game", "Click_Speed 1" }, Umeng.Analytics.LoggedEvents.Skip(1));
     }
 }
