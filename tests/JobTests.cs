@@ -205,10 +205,12 @@ public class JobTests : GameTest
     public void SharingWritesTheScreenshotAndOpensTheShareBonus()
     {
         GM gm = Start();
+        DateTime clicked = DateTime.UtcNow.AddSeconds(-1);
         Do("click Share");
         Do("wait 0.02");
-        byte[] shot = File.ReadAllBytes(Directory.GetFiles("/sdcard/DCIM", "ScreenShot.jpg", SearchOption.AllDirectories).Single());
-        Assert.Equal(new byte[] { 0xFF, 0xD8 }, shot.Take(2));
+        string shot = Directory.GetFiles("/sdcard/DCIM", "ScreenShot.jpg", SearchOption.AllDirectories).Single();
+        Assert.True(File.GetLastWriteTimeUtc(shot) >= clicked);
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(shot).Take(2));
         Assert.True(Find("SharePanel").activeSelf);
         ulong money = Money(gm);
         Do("click ShareCollect");
