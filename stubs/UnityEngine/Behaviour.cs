@@ -233,7 +233,7 @@ namespace UnityEngine
 
         private static void Broadcast(string message, params object[] args)
         {
-            foreach (MonoBehaviour b in s_objects.Where(g => g.isLive).SelectMany(g => g.m_components).OfType<MonoBehaviour>().ToArray())
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>())
             {
                 if (b.isLive)
                 {

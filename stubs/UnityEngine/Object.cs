@@ -134,7 +134,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys a game object with its children, or removes a component.</summary>
+        /// <summary>Destroys a game object with its children; the scripts destroy nothing else.</summary>
         public static void Destroy(Object obj)
         {
             var go = obj as GameObject;
@@ -143,13 +143,6 @@ namespace UnityEngine
                 go.SetActive(false);
                 go.transform.SetParent(null, false);
                 go.MarkDestroyed();
-            }
-            else if (obj)
-            {
-                var c = (Component)obj;
-                c.SetLive(false);
-                c.gameObject.m_components.Remove(c);
-                c.m_destroyed = true;
             }
         }
 
