@@ -105,7 +105,7 @@ public class Square : MonoBehaviour
 
     /// <summary>
     /// Holds the three pieces from the last non-rare crush; OnCollisionEnter2D reads them right
-    /// after Crush returns true.
+    /// after Crush returns true for a square that is not rare.
     /// </summary>
     private static Square[] t_square4 = new Square[3];
 
@@ -204,11 +204,14 @@ public class Square : MonoBehaviour
             if (Crush(1))
             {
                 // New pieces take the push and a record of this tooth, so the same tooth cannot
-                // hit them again at once.
-                foreach (var t in t_square4)
+                // hit them again at once; a crushed rare square leaves no pieces.
+                if (!isRare)
                 {
-                    t.m_rigidbody.AddForce(appliedForce);
-                    t.AddHit(collision.collider);
+                    foreach (var t in t_square4)
+                    {
+                        t.m_rigidbody.AddForce(appliedForce);
+                        t.AddHit(collision.collider);
+                    }
                 }
             }
             else

@@ -105,7 +105,7 @@ public class RuleTests : GameTest
     public void AToothCannotHitTheSameSquareAgainWithinTheInvulnerableTime()
     {
         GM gm = Start();
-        Square square = gm.squarePool1.Allocate(new Vector3(0, 20, 0), Quaternion.identity).GetComponent<Square>();
+        Square square = gm.squarePool1.Allocate(new Vector3(0, 200, 0), Quaternion.identity).GetComponent<Square>();
         Collider2D tooth = Find("GearLeft").GetComponent<Gear>().tooths[0].GetComponent<Collider2D>();
         var hit = (Collision2D)Activator.CreateInstance(typeof(Collision2D), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { tooth, new Vector2(0, 20) }, null);
         MethodInfo collide = typeof(Square).GetMethod("OnCollisionEnter2D", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -115,6 +115,17 @@ public class RuleTests : GameTest
         Do("wait 0.6");
         collide.Invoke(square, new object[] { hit });
         Assert.Equal(1, square.hp);
+
+        // Only the pieces of the square that this hit crushes take its push; a crushed rare square leaves none.
+        Do("wait 0.6");
+        collide.Invoke(square, new object[] { hit });
+        Square[] pieces = UnityEngine.Object.FindObjectsOfType<Square>().Where(s => s.toothList.Contains(tooth) && s.transform.position.y > 150).ToArray();
+        Assert.Equal(3, pieces.Length);
+        Square rare = gm.squareRarePool.Allocate(new Vector3(5, 20, 0), Quaternion.identity).GetComponent<Square>();
+        rare.hp = 1;
+        collide.Invoke(rare, new object[] { hit });
+        Assert.False(rare.gameObject.activeSelf);
+        Assert.All(pieces, p => Assert.Single(p.toothList));
     }
 
     [Fact]
