@@ -89,7 +89,7 @@ public class Square : MonoBehaviour
             }
             else
             {
-                return;
+                break;
             }
         }
 
