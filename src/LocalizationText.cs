@@ -34,6 +34,12 @@ public class LocalizationText : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        //注销语言切换回调
+        SimpleLocalization.RemoveListener(OnLanguageChange);
+    }
+
     void OnLanguageChange(SystemLanguage language)
     {
         //设置文字

@@ -93,6 +93,16 @@ public class SimpleLocalization : MonoBehaviour
     }
 
     /// <summary>
+    /// 移除语言回调
+    /// </summary>
+    /// <param name="listener"></param>
+    public static void RemoveListener(Action<SystemLanguage> listener)
+    {
+        if (m_instance != null)
+            m_instance.m_languageListener -= listener;
+    }
+
+    /// <summary>
     /// 语言列表
     /// </summary>
     List<string> m_languageList = new List<string>();

@@ -67,6 +67,9 @@ public class JobTests : GameTest
     {
         GM gm = Start();
         Assert.False(Clickable("LevelUp"));
+        Do("click Skins");
+        Do("wait 0.1");
+        UnityEngine.UI.Text lockText = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().First(t => t.text == "Reach level 2!");
         Do("wait 31");
         Assert.True(Clickable("LevelUp"));
         Do("click LevelUp");
@@ -78,6 +81,11 @@ public class JobTests : GameTest
         Do("click LevelUpCollect");
         Assert.Equal(money + bonus, Money(gm));
         Assert.False(Find("LevelUpPanel").activeSelf);
+
+        // The lock text that the level up destroyed no longer follows the language.
+        SimpleLocalization.Instance.SetLanguage(SystemLanguage.ChineseSimplified);
+        Assert.Equal("等级 2", Text("Level"));
+        Assert.Equal("Reach level 2!", lockText.text);
     }
 
     [Fact]

@@ -36,6 +36,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Sends OnDestroy to a script that has woken.</summary>
+        internal void Destroyed()
+        {
+            if (m_awoken)
+            {
+                Send("OnDestroy");
+            }
+        }
+
         /// <summary>Calls the script's method of that name, private ones too, and logs what it throws.</summary>
         internal void Send(string message, params object[] args)
         {

@@ -236,6 +236,7 @@ namespace UnityEngine
             EngineLoop.s_objects.Remove(this);
             foreach (Component c in m_components)
             {
+                (c as MonoBehaviour)?.Destroyed();
                 c.m_destroyed = true;
             }
             foreach (Transform child in transform.m_children)
