@@ -281,7 +281,7 @@ public class GM : MonoBehaviour
 
         try
         {
-            string money = PlayerPrefs.GetString("Money");
+            string money = PlayerPrefs.GetString("Money", m_money.ToString());
             m_money = ulong.Parse(money);
 
         }

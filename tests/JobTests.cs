@@ -192,10 +192,10 @@ public class JobTests : GameTest
         Thread.Sleep(1100);
         Do("focus on");
         Assert.True(Find("AwayPanel").activeSelf);
-        ulong away = Field<ulong>(gm, "m_awayMoney");
+        ulong money = Money(gm), away = Field<ulong>(gm, "m_awayMoney");
         Assert.True(away >= 300);
         Do("click AwayCollect");
-        Assert.Equal(away, Money(gm));
+        Assert.Equal(money + away, Money(gm));
     }
 
     [Fact]

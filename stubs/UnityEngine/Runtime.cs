@@ -38,10 +38,10 @@ namespace UnityEngine
             return values.TryGetValue(key, out value) && int.TryParse(value, out result) ? result : 0;
         }
 
-        public static string GetString(string key)
+        public static string GetString(string key, string defaultValue = "")
         {
             string value;
-            return values.TryGetValue(key, out value) ? value : "";
+            return values.TryGetValue(key, out value) ? value : defaultValue;
         }
 
         public static void SetInt(string key, int value)
