@@ -541,7 +541,7 @@ public class GM : MonoBehaviour
     }
     public void CheckMarketingUp()
     {
-        if (!m_refMarketingMoneyText.text.Equals("MAX") && GetMarketingMoney(m_marketingLevel) < m_money )
+        if (!m_refMarketingMoneyText.text.Equals("MAX") && GetMarketingMoney(m_marketingLevel) <= m_money )
         {
             if (!m_refMarketingUpButton.interactable) { m_refMarketingUpButton.interactable = true; }
         }
