@@ -826,7 +826,7 @@ public class GM : MonoBehaviour
         }
         else
         {
-            if (m_level < (level * 5))
+            if (m_level < (level * 5 - 1))
             {
                 m_refToothMoneyText.text = (level * 5).ToString() + " Level";
             }
