@@ -228,7 +228,7 @@ public class GM : MonoBehaviour
         SetGear(PlayerPrefs.GetInt("GearIndex"));
 
 
-        m_beginTime = Time.deltaTime;
+        m_beginTime = Time.time;
 
         squarePool = GameObjectPoolManagerHelper.CreatePool(Resources.Load("Square0") as GameObject
             , 20);
