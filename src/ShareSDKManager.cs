@@ -93,6 +93,7 @@ public class ShareSDKManager : MonoBehaviour
             screenshotTex.Compress(false);
             screenshotTex.Apply();
             Texture2D newtexture = screenshotTex;
+            Destroy(screenshotTex);
             string shotPath = "/sdcard/DCIM/SuperCrush/Screenshots";
             if (!System.IO.Directory.Exists(shotPath))
             {
@@ -173,6 +174,7 @@ public class ShareSDKManager : MonoBehaviour
         catch (Exception e)
         {
             Debug.Log("ScreenCaptrueError:" + e);
+            shareFaild.Invoke();
         }
 
 

@@ -134,7 +134,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys a game object with its children; the scripts destroy nothing else.</summary>
+        /// <summary>Destroys a game object with its children; a texture holds nothing to free here.</summary>
         public static void Destroy(Object obj)
         {
             var go = obj as GameObject;
