@@ -85,6 +85,7 @@ public class GameObjectPoolManager : MonoBehaviour
         {
             pool.Release();
             poolDict.Remove(poolName);
+            Destroy(transform.Find(poolName).gameObject);
         }
         else
         {
@@ -140,6 +141,7 @@ public static class GameObjectPoolManagerHelper {
         if (go == null)
         {
             Debug.LogError("获取池对象失败：" + poolName);
+            return null;
         }
         go.transform.SetParent(parent, worldPositionStays);
         return go;

@@ -346,6 +346,11 @@ namespace UnityEngine
             return m_children[index];
         }
 
+        public Transform Find(string name)
+        {
+            return m_children.FirstOrDefault(c => c.name == name);
+        }
+
         public void SetParent(Transform p)
         {
             SetParent(p, true);
