@@ -175,7 +175,7 @@ public class SimpleLocalization : MonoBehaviour
         {
             string text="NULL";
             dict.TryGetValue(key, out text); 
-            return text;
+            return text ?? "NULL";
         }
         return "NULL";
     }
@@ -227,7 +227,10 @@ public class SimpleLocalization : MonoBehaviour
                         dict.Add((node as XmlElement).GetAttribute("name"), node.InnerText);
                     }
                 }
-                catch { }
+                catch (Exception e)
+                {
+                    Debug.LogError("[Localization] 读取失败 " + files[i].Name + ": " + e.Message);
+                }
             }
             m_isLoad = true;
             //设置当前语言
