@@ -121,10 +121,10 @@ namespace Example
             Collect(gm, bonusPanel, "Bonus", gm.GetBonusMoney);
 
             var skinColors = new[] { new Color(0.6f, 0.6f, 0.6f), new Color(1, 0.3f, 0.3f), new Color(0.3f, 0.5f, 1) };
-            gm.gearCongif = new GM.GearCongif[skinColors.Length];
+            gm.gearCongif = new GM.GearConfig[skinColors.Length];
             for (int x = 0; x != skinColors.Length; x++)
             {
-                gm.gearCongif[x] = new GM.GearCongif { sprite = new Sprite { name = "Gear" + x }, toothColor = skinColors[x] };
+                gm.gearCongif[x] = new GM.GearConfig { sprite = new Sprite { name = "Gear" + x }, toothColor = skinColors[x] };
             }
             gm.spawnTime = 3;
             gm.squareMaxCount = 36;

@@ -10,9 +10,9 @@ public class GM : MonoBehaviour
     [SerializeField]
     private ulong m_money = 100;
     public int booster = 1;
-    public List<Congif[]> congif;
+    public List<Config[]> config;
     public enum ItemType { Speed, Power, Marketing, Size, Tooths, Gravity }
-    public GearCongif[] gearCongif;
+    public GearConfig[] gearCongif;
 
     public float power;
     public float spawnTime;
@@ -169,7 +169,7 @@ public class GM : MonoBehaviour
 
     void Start()
     {
-        LoadCongif();
+        LoadConfig();
         Debug.Log(SimpleLocalization.Instance);
         m_earnedStartTime = Time.time;
         m_refGearImages = new Image[gearCongif.Length];
@@ -421,21 +421,21 @@ public class GM : MonoBehaviour
     /// <summary>
     /// 载入配置表
     /// </summary>
-    public void LoadCongif()
+    public void LoadConfig()
     {
-        this.congif = new List<Congif[]>();
+        this.config = new List<Config[]>();
         Array enums = Enum.GetValues(typeof(ItemType));
         for (int x = 0; x != enums.Length; ++x)
         {
-            TextAsset textAsset = Resources.Load(string.Format("Congif/{0}", enums.GetValue(x))) as TextAsset;
+            TextAsset textAsset = Resources.Load(string.Format("Config/{0}", enums.GetValue(x))) as TextAsset;
             string content = textAsset.text;
             string[] lines = content.Split('\n');
-            congif.Add(new Congif[lines.Length]);
-            for (int y = 0; y != congif[x].Length; y++)
+            config.Add(new Config[lines.Length]);
+            for (int y = 0; y != config[x].Length; y++)
             {
                 string[] valueAndMoney = lines[y].Split('\t');
-                congif[x][y].value = float.Parse(valueAndMoney[0]);
-                congif[x][y].money = ulong.Parse(valueAndMoney[1]);
+                config[x][y].value = float.Parse(valueAndMoney[0]);
+                config[x][y].money = ulong.Parse(valueAndMoney[1]);
             }
         }
         Debug.Log("载入配置文件完毕");
@@ -781,7 +781,7 @@ public class GM : MonoBehaviour
             item.speed = gearSpeed;
         }
 
-        m_curvePoint = (float)level / congif[(int)ItemType.Speed].Length;
+        m_curvePoint = (float)level / config[(int)ItemType.Speed].Length;
         m_currentForce = forceCurve4Square.Evaluate(m_curvePoint) * (maxForce - minForce);
 
 
@@ -886,31 +886,31 @@ public class GM : MonoBehaviour
 
     private float GetGravity(int level)
     {
-        return congif[(int)ItemType.Gravity][level].value;
+        return config[(int)ItemType.Gravity][level].value;
     }
 
     private int GetTooths(int level)
     {
-        return (int)congif[(int)ItemType.Tooths][level].value;
+        return (int)config[(int)ItemType.Tooths][level].value;
     }
     private int GetToothSize(int level)
     {
-        return (int)congif[(int)ItemType.Size][level].value;
+        return (int)config[(int)ItemType.Size][level].value;
     }
 
     private int GetSpeed(int level)
     {
-        return (int)congif[(int)ItemType.Speed][level].value;
+        return (int)config[(int)ItemType.Speed][level].value;
     }
 
     private float GetPower(int level)
     {
-        return congif[(int)ItemType.Power][level].value;
+        return config[(int)ItemType.Power][level].value;
     }
 
     public int GetMarketing(int level)
     {
-        return (int)congif[(int)ItemType.Marketing][level].value;
+        return (int)config[(int)ItemType.Marketing][level].value;
     }
     private string GetMoneyStringShort(ulong m)
     {
@@ -936,49 +936,49 @@ public class GM : MonoBehaviour
     #region 各项价格
     private ulong GetGravityMoney(int level)
     {
-        return congif[(int)ItemType.Gravity][level].money;
+        return config[(int)ItemType.Gravity][level].money;
     }
 
     private ulong GetToothsMoney(int level)
     {
-        return congif[(int)ItemType.Tooths][level].money;
+        return config[(int)ItemType.Tooths][level].money;
     }
     private ulong GetSizeMoney(int level)
     {
-        return congif[(int)ItemType.Size][level].money;
+        return config[(int)ItemType.Size][level].money;
     }
     private ulong GetSpeedMoney(int level)
     {
-        return congif[(int)ItemType.Speed][level].money;
+        return config[(int)ItemType.Speed][level].money;
     }
 
     private ulong GetPowerMoney(int level)
     {
-        if (level < congif[(int)ItemType.Power].Length)
+        if (level < config[(int)ItemType.Power].Length)
         {
-            return congif[(int)ItemType.Power][level].money;
+            return config[(int)ItemType.Power][level].money;
         }
         return (ulong)(level * 100);
     }
 
     public ulong GetMarketingMoney(int level)
     {
-        if (level < congif[(int)ItemType.Marketing].Length)
+        if (level < config[(int)ItemType.Marketing].Length)
         {
-            return congif[(int)ItemType.Marketing][level].money;
+            return config[(int)ItemType.Marketing][level].money;
         }
         return 0;
     }
     #endregion
 
     [Serializable]
-    public class GearCongif
+    public class GearConfig
     {
         public Sprite sprite;
         public Color toothColor;
     }
     [Serializable]
-    public struct Congif
+    public struct Config
     {
         public float value;
         public ulong money;
