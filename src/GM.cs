@@ -327,7 +327,7 @@ public class GM : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        UpdateBooter();
+        UpdateBooster();
 
 
         if (booster == 1)
@@ -409,7 +409,7 @@ public class GM : MonoBehaviour
                     {
                         remainingTime = maxAwayTime;
                     }
-                    m_awayMoney = GetEarendWhileYouWereAway(remainingTime) / moneyRateOnAway * (ulong)(m_level + 1);
+                    m_awayMoney = GetEarnedWhileYouWereAway(remainingTime) / moneyRateOnAway * (ulong)(m_level + 1);
                     m_refEarendText.text = "$ " + GetMoneyStringShort(m_awayMoney);
                     m_refEarendPlane.SetActive(true);
                 }
@@ -454,7 +454,7 @@ public class GM : MonoBehaviour
         spawn.transform.position = new Vector3(UnityEngine.Random.Range(lRange.transform.position.x, rRange.transform.position.x), lRange.transform.position.y, 0);
     }
 
-    public void GetMoneny(int value)
+    public void GetMoney(int value)
     {
         value *= marketing * booster;
         UpdateMoney(m_money + (ulong)value);
@@ -553,7 +553,7 @@ public class GM : MonoBehaviour
     [ContextMenu("OpenLevelUpPanel")]
     public void OpenLevelUpPanel()
     {
-        levelUpBonusMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(levelUpBonusTime) * (ulong)booster;
+        levelUpBonusMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(levelUpBonusTime) * (ulong)booster;
         m_refLevelUpMoneyBonusText.text = "$ " + GetMoneyStringShort(levelUpBonusMoney);
         m_reflevelUpPanel.SetActive(true);
 
@@ -561,14 +561,14 @@ public class GM : MonoBehaviour
     [ContextMenu("OpenBonusPanel")]
     public void OpenBonusPanel()
     {
-        bonusMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(bonusTime) * (ulong)booster;
+        bonusMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(bonusTime) * (ulong)booster;
         m_refBonusMoneyText.text = "$ " + GetMoneyStringShort(bonusMoney);
         m_refBonus.SetActive(false);
     }
     [ContextMenu("OpenRarePanel")]
     public void OpenRarePanel()
     {
-        rareMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(rareTime) * (ulong)booster;
+        rareMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(rareTime) * (ulong)booster;
         m_refRareMoneyText.text = "$ " + GetMoneyStringShort(rareMoney);
         m_refRarePanel.SetActive(true);
     }
@@ -576,7 +576,7 @@ public class GM : MonoBehaviour
     [ContextMenu("OpenShareBonusPanel")]
     public void OpenShareBonusPanel()
     {
-        shareMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(shareBonusTime) * (ulong)booster;
+        shareMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(shareBonusTime) * (ulong)booster;
         Debug.Log("Share Money  "+ shareMoney);
         m_refShareMoneyText.text = "$" + GetMoneyStringShort(shareMoney);
         m_refSharePanel.SetActive(true);
@@ -633,7 +633,7 @@ public class GM : MonoBehaviour
         return string.Format("{0} : {1}", min, sec);
     }
 
-    private void UpdateBooter()
+    private void UpdateBooster()
     {
         if (booster == 1)
         {
@@ -983,7 +983,7 @@ public class GM : MonoBehaviour
         public float value;
         public ulong money;
     }
-    public ulong GetEarendWhileYouWereAway(long time)
+    public ulong GetEarnedWhileYouWereAway(long time)
     {
         double avg = 0;
         foreach (var item in earned)
@@ -991,7 +991,7 @@ public class GM : MonoBehaviour
             avg += item <= 6 ? 6 : item;
         }
         avg /= (earned.Length * interval);
-        Debug.Log("GetEarendWhileYouWereAway" + earned);
+        Debug.Log("GetEarnedWhileYouWereAway" + earned);
         ulong value = (ulong)(avg * time);
         return value > 100 ? value : 100;
     }

@@ -7,7 +7,7 @@ public class RecycleSquare : MonoBehaviour {
     {
         if (collision.CompareTag(k_tagSquare))
         {
-            GM.Instance.GetMoneny(money);
+            GM.Instance.GetMoney(money);
             collision.gameObject.Recycle2Pool();
         }
     }

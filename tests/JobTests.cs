@@ -115,7 +115,7 @@ public class JobTests : GameTest
         Assert.Equal("x3", Text("BoosterHintText"));
         Assert.True(Clickable("Booster2"));
         ulong money = Money(gm);
-        gm.GetMoneny(1);
+        gm.GetMoney(1);
         Assert.Equal(money + 3, Money(gm));
         Do("wait 1");
         Assert.Equal("2 : 58", Text("Booster3Time"));
