@@ -401,15 +401,15 @@ public class GM : MonoBehaviour
         {
             if (m_pause)
             {
-                long startTime = System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond;
-                long remainingTime = startTime - m_pauseStartTime;
-                if (remainingTime > minAwayTime)
+                long now = System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond;
+                long awayTime = now - m_pauseStartTime;
+                if (awayTime > minAwayTime)
                 {
-                    if (remainingTime > maxAwayTime)
+                    if (awayTime > maxAwayTime)
                     {
-                        remainingTime = maxAwayTime;
+                        awayTime = maxAwayTime;
                     }
-                    m_awayMoney = GetEarnedWhileYouWereAway(remainingTime) / moneyRateOnAway * (ulong)(m_level + 1);
+                    m_awayMoney = GetEarnedWhileYouWereAway(awayTime) / moneyRateOnAway * (ulong)(m_level + 1);
                     m_refEarendText.text = "$ " + GetMoneyStringShort(m_awayMoney);
                     m_refEarendPlane.SetActive(true);
                 }
@@ -1013,7 +1013,7 @@ public class GM : MonoBehaviour
             if (valueStr.Length > 3)
             {
                 int pre = valueStr.Length % 3;
-                int forInterations = (int)(valueStr.Length / 3);
+                int groupCount = (int)(valueStr.Length / 3);
                 if (pre != 0)
                 {
                     valueStr = valueStr.Insert(pre, ",");
@@ -1023,7 +1023,7 @@ public class GM : MonoBehaviour
                     pre = -1;
                 }
 
-                for (int x = 0; x < forInterations - 1; x++)
+                for (int x = 0; x < groupCount - 1; x++)
                 {
                     pre += (1 + 3);
                     valueStr = valueStr.Insert(pre, ",");

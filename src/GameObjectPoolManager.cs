@@ -43,10 +43,10 @@ public class GameObjectPoolManager : MonoBehaviour
     /// </summary>  
     public GameObjectPool GetPool(string poolName)
     {
-        GameObjectPool tartPool = null;
-        if (poolDict.TryGetValue(poolName, out tartPool))
+        GameObjectPool targetPool = null;
+        if (poolDict.TryGetValue(poolName, out targetPool))
         {
-            return tartPool;
+            return targetPool;
         }
         return null;
     }
@@ -56,10 +56,10 @@ public class GameObjectPoolManager : MonoBehaviour
     /// </summary>  
     public void ReleasePool(string poolName)
     {
-        GameObjectPool tartPool = null;
-        if (poolDict.TryGetValue(poolName, out tartPool))
+        GameObjectPool targetPool = null;
+        if (poolDict.TryGetValue(poolName, out targetPool))
         {
-            tartPool.Release();
+            targetPool.Release();
         }
         else
         {

@@ -103,70 +103,70 @@ public class ShareSDKManager : MonoBehaviour
             cn.sharesdk.unity3d.ShareContent shareContent = new cn.sharesdk.unity3d.ShareContent();
 
             //Mail 的分享
-            cn.sharesdk.unity3d.ShareContent customizeShareContent1 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent1.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
-            customizeShareContent1.SetText("Fantastic!!!!! I cannot stop tapping the wheels!!! So interesting!");
-            customizeShareContent1.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-            customizeShareContent1.SetImagePath(shotPath + "/ScreenShot.jpg");
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Mail, customizeShareContent1);
+            cn.sharesdk.unity3d.ShareContent mailContent = new cn.sharesdk.unity3d.ShareContent();
+            mailContent.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
+            mailContent.SetText("Fantastic!!!!! I cannot stop tapping the wheels!!! So interesting!");
+            mailContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+            mailContent.SetImagePath(shotPath + "/ScreenShot.jpg");
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Mail, mailContent);
 
             //Tumblr 的分享
-            cn.sharesdk.unity3d.ShareContent customizeShareContent2 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent2.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
-            customizeShareContent2.SetText("Fantastic!!!!! I cannot stop tapping the wheels!!! So interesting!");
-            customizeShareContent2.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-            customizeShareContent2.SetImagePath(shotPath + "/ScreenShot.jpg");
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Tumblr, customizeShareContent2);
+            cn.sharesdk.unity3d.ShareContent tumblrContent = new cn.sharesdk.unity3d.ShareContent();
+            tumblrContent.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
+            tumblrContent.SetText("Fantastic!!!!! I cannot stop tapping the wheels!!! So interesting!");
+            tumblrContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+            tumblrContent.SetImagePath(shotPath + "/ScreenShot.jpg");
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Tumblr, tumblrContent);
 
             //Facebook 的分享
-            cn.sharesdk.unity3d.ShareContent customizeShareContent3 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent3.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-            customizeShareContent3.SetShareType(4); //链接类型type
+            cn.sharesdk.unity3d.ShareContent facebookContent = new cn.sharesdk.unity3d.ShareContent();
+            facebookContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+            facebookContent.SetShareType(4); //链接类型type
                                                     // only link support
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Facebook, customizeShareContent3);
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Facebook, facebookContent);
 
             //Twitter 的分享
-            cn.sharesdk.unity3d.ShareContent customizeShareContent6 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent6.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-            customizeShareContent6.SetImagePath(shotPath + "/ScreenShot.jpg");
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Twitter, customizeShareContent6);
+            cn.sharesdk.unity3d.ShareContent twitterContent = new cn.sharesdk.unity3d.ShareContent();
+            twitterContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+            twitterContent.SetImagePath(shotPath + "/ScreenShot.jpg");
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Twitter, twitterContent);
 
 
             //Instagram 的分享
-            cn.sharesdk.unity3d.ShareContent customizeShareContent7 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent7.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-            customizeShareContent7.SetImagePath(shotPath + "/ScreenShot.jpg");
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Instagram, customizeShareContent7);
+            cn.sharesdk.unity3d.ShareContent instagramContent = new cn.sharesdk.unity3d.ShareContent();
+            instagramContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+            instagramContent.SetImagePath(shotPath + "/ScreenShot.jpg");
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Instagram, instagramContent);
 
 
             //Line 的分享
             // only picture support
-            cn.sharesdk.unity3d.ShareContent customizeShareContent8 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent8.SetImagePath(shotPath + "/ScreenShot.jpg");
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Line, customizeShareContent8);
+            cn.sharesdk.unity3d.ShareContent lineContent = new cn.sharesdk.unity3d.ShareContent();
+            lineContent.SetImagePath(shotPath + "/ScreenShot.jpg");
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.Line, lineContent);
 
 
             //KakaoStory 的分享
-            cn.sharesdk.unity3d.ShareContent customizeShareContent9 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent9.SetImagePath(shotPath + "/ScreenShot.jpg");
-            customizeShareContent9.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
-            customizeShareContent9.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.KakaoStory, customizeShareContent9);
+            cn.sharesdk.unity3d.ShareContent kakaoStoryContent = new cn.sharesdk.unity3d.ShareContent();
+            kakaoStoryContent.SetImagePath(shotPath + "/ScreenShot.jpg");
+            kakaoStoryContent.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
+            kakaoStoryContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.KakaoStory, kakaoStoryContent);
 
 
             //KakaoTalk 的分享
-            cn.sharesdk.unity3d.ShareContent customizeShareContent10 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent10.SetText("Fantastic!!!!! I cannot stop tapping the wheels!!! So interesting!");
-            customizeShareContent10.SetImagePath(shotPath + "/ScreenShot.jpg");
-            customizeShareContent10.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-            customizeShareContent10.SetSite("Super Crush");
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.KakaoTalk, customizeShareContent10);
+            cn.sharesdk.unity3d.ShareContent kakaoTalkContent = new cn.sharesdk.unity3d.ShareContent();
+            kakaoTalkContent.SetText("Fantastic!!!!! I cannot stop tapping the wheels!!! So interesting!");
+            kakaoTalkContent.SetImagePath(shotPath + "/ScreenShot.jpg");
+            kakaoTalkContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+            kakaoTalkContent.SetSite("Super Crush");
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.KakaoTalk, kakaoTalkContent);
 
             //WhatsApp 的分享
-            cn.sharesdk.unity3d.ShareContent customizeShareContent11 = new cn.sharesdk.unity3d.ShareContent();
-            customizeShareContent11.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-            customizeShareContent11.SetImagePath(shotPath + "/ScreenShot.jpg");
-            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.WhatsApp, customizeShareContent11);
+            cn.sharesdk.unity3d.ShareContent whatsAppContent = new cn.sharesdk.unity3d.ShareContent();
+            whatsAppContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+            whatsAppContent.SetImagePath(shotPath + "/ScreenShot.jpg");
+            shareContent.SetShareContentCustomize(cn.sharesdk.unity3d.PlatformType.WhatsApp, whatsAppContent);
 
 
             ssdk.ShowPlatformList(null, shareContent, 100, 100);

@@ -107,7 +107,7 @@ public class Square : MonoBehaviour
     /// Holds the three pieces from the last non-rare crush; OnCollisionEnter2D reads them right
     /// after Crush returns true for a square that is not rare.
     /// </summary>
-    private static Square[] t_square4 = new Square[3];
+    private static Square[] t_pieces = new Square[3];
 
     public void OnClickRareSquare()
     {
@@ -144,13 +144,13 @@ public class Square : MonoBehaviour
                 // from squarePool1, other levels from squarePool.
                 Vector3 pos = transform.rotation * new Vector3(-hspace, -vspace, 0) + transform.position;
                 GameObjectPool pool = level == 2 ? GM.Instance.squarePool1 : GM.Instance.squarePool;
-                t_square4[0] = pool.Allocate(pos, transform.rotation).GetComponent<Square>();
+                t_pieces[0] = pool.Allocate(pos, transform.rotation).GetComponent<Square>();
 
                 pos = transform.rotation * new Vector3(hspace, -vspace, 0) + transform.position;
-                t_square4[1] = pool.Allocate(pos, transform.rotation).GetComponent<Square>();
+                t_pieces[1] = pool.Allocate(pos, transform.rotation).GetComponent<Square>();
 
                 pos = transform.rotation * new Vector3(-hspace, vspace, 0) + transform.position;
-                t_square4[2] = pool.Allocate(pos, transform.rotation).GetComponent<Square>();
+                t_pieces[2] = pool.Allocate(pos, transform.rotation).GetComponent<Square>();
             }
 
             GameObjectPoolManagerHelper.Recycle2Pool(gameObject);
@@ -180,8 +180,8 @@ public class Square : MonoBehaviour
             // direction, which roughly follows the tooth's motion; the spark faces the opposite
             // way.
             Vector3 tooth_up = hitTooth.transform.parent.up;
-            Vector3 form = hitTooth.gear.turn * hitTooth.transform.parent.up;
-            Vector3 forceDir = form.normalized - tooth_up;
+            Vector3 turnedUp = hitTooth.gear.turn * hitTooth.transform.parent.up;
+            Vector3 forceDir = turnedUp.normalized - tooth_up;
 
             if (level != 0)
             {
@@ -207,7 +207,7 @@ public class Square : MonoBehaviour
                 // hit them again at once; a crushed rare square leaves no pieces.
                 if (!isRare)
                 {
-                    foreach (var t in t_square4)
+                    foreach (var t in t_pieces)
                     {
                         t.m_rigidbody.AddForce(appliedForce);
                         t.AddHit(collision.collider);
