@@ -163,7 +163,7 @@ public class GM : MonoBehaviour
     {
         get
         {
-            return MonoSingletonProperty<GM>.Instance; ;
+            return MonoSingletonProperty<GM>.Instance;
         }
     }
 
@@ -191,8 +191,7 @@ public class GM : MonoBehaviour
                 LocalizationText lt = t.GetComponentInChildren<Text>().gameObject.AddComponent<LocalizationText>();
 
                 lt.key = "reach_level";
-                int _lv = x;
-                lt.func = (str) => (str + " " + (_lv + 1) + "!");
+                lt.func = (str) => (str + " " + (index + 1) + "!");
             }
             else
             {
@@ -684,7 +683,6 @@ public class GM : MonoBehaviour
             UpdateGearSpeedLevel(m_gearSpeedLevel + 1);
             CheckUpButton();
         }
-        else { }
     }
 
     public void PowerUp()
@@ -786,7 +784,7 @@ public class GM : MonoBehaviour
 
 
         ulong cost = GetSpeedMoney(level);
-        m_refGearSpeedMoneyText.text = ((cost != 0) ? GetMoneyStringShort(GetSpeedMoney(m_gearSpeedLevel)) : "MAX");
+        m_refGearSpeedMoneyText.text = ((cost != 0) ? GetMoneyStringShort(cost) : "MAX");
     }
 
     private void UpdatePowerLevel(int level)
@@ -796,7 +794,7 @@ public class GM : MonoBehaviour
         m_refPowerText.text = power.ToString();
 
         ulong cost = GetPowerMoney(level);
-        m_refPowerMoneyText.text = ((cost != 0) ? GetMoneyStringShort(GetPowerMoney(m_powerLevel)) : "MAX");
+        m_refPowerMoneyText.text = ((cost != 0) ? GetMoneyStringShort(cost) : "MAX");
     }
 
     private void UpdateGravityLevel(int level)
@@ -1013,7 +1011,7 @@ public class GM : MonoBehaviour
             if (valueStr.Length > 3)
             {
                 int pre = valueStr.Length % 3;
-                int groupCount = (int)(valueStr.Length / 3);
+                int groupCount = valueStr.Length / 3;
                 if (pre != 0)
                 {
                     valueStr = valueStr.Insert(pre, ",");
@@ -1150,8 +1148,7 @@ public class GM : MonoBehaviour
 
     System.Collections.IEnumerator BonusCoroutine(float time)
     {
-        var wait = new WaitForSeconds(time);
-        yield return wait;
+        yield return new WaitForSeconds(time);
 
         m_refBonus.SetActive(true);
         StartCoroutine(BonusCoroutine(UnityEngine.Random.Range(bonusMinTime, bonusMaxTime)));
@@ -1159,8 +1156,7 @@ public class GM : MonoBehaviour
     }
     System.Collections.IEnumerator RareCoroutine(float time)
     {
-        var wait = new WaitForSeconds(time);
-        yield return wait;
+        yield return new WaitForSeconds(time);
         SpawnRareSquare();
         StartCoroutine(RareCoroutine(UnityEngine.Random.Range(rareMinTime, rareMaxTime)));
     }

@@ -101,8 +101,7 @@ public class CustomObjectFactory<T> : IObjectFactory<T>
 
     public T Create()
     {
-        T obj = factoryMethod();
-        return obj;
+        return factoryMethod();
     }
 }
 

@@ -92,7 +92,6 @@ public class ShareSDKManager : MonoBehaviour
             byte[] bytes = screenshotTex.EncodeToJPG();
             screenshotTex.Compress(false);
             screenshotTex.Apply();
-            Texture2D newtexture = screenshotTex;
             Destroy(screenshotTex);
             string shotPath = "/sdcard/DCIM/SuperCrush/Screenshots";
             if (!System.IO.Directory.Exists(shotPath))

@@ -36,11 +36,6 @@ public class Square : MonoBehaviour
     [SerializeField]
     private float m_invulnerableTime;
 
-    /// <summary>
-    /// Hit records are appended in time order, so expired ones sit at the front of both lists.
-    /// </summary>
-    private float m_startTime;
-
     /// <summary>Rigid Body Component</summary>
     private Rigidbody2D m_rigidbody;
 
@@ -78,8 +73,9 @@ public class Square : MonoBehaviour
     private void FixedUpdate()
     {
         int i = 0;
-        // Both lists are kept the same length and index-aligned; the first record that has not
-        // expired stops the scan.
+        // Both lists are kept the same length and index-aligned, and hit records are appended in
+        // time order, so expired ones sit at the front; the first record that has not expired stops
+        // the scan.
         while (i != toothList.Count)
         {
             if (Time.time - startTimeList[i] > m_invulnerableTime)
