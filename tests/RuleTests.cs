@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules and error paths that the jobs rest on.</summary>
+/// <summary>The rules and error paths that play rests on.</summary>
 public class RuleTests : GameTest
 {
     [Fact]

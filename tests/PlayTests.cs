@@ -8,8 +8,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>One test a job, from the example's start as a player plays it.</summary>
-public class JobTests : GameTest
+/// <summary>Each thing a player does, played from the example's start.</summary>
+public class PlayTests : GameTest
 {
     [Fact]
     public void StartRestoresSavedProgressAndQuitSavesIt()
